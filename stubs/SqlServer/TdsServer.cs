@@ -135,7 +135,7 @@ namespace SqlServerStandIn
         /// </summary>
         /// <param name="sql">SQL文本</param>
         /// <returns>非空的语句</returns>
-        public static List<string> Statements(string sql)
+        internal static List<string> Statements(string sql)
         {
             List<string> parts = new List<string>();
             int start = 0;

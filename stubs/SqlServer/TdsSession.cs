@@ -25,7 +25,7 @@ namespace SqlServerStandIn
     /// </summary>
     internal class TdsSession
     {
-        private const int PacketSize = 4096;
+        internal const int PacketSize = 4096;
         private readonly TdsServer server;
         private readonly TcpClient client;
         private readonly NetworkStream stream;
@@ -222,12 +222,10 @@ namespace SqlServerStandIn
         {
             Token(0xE3, t => { t.Write((byte)1); t.BVarChar("master"); t.BVarChar("master"); });
             Token(0xE3, t => { t.Write((byte)7); t.Write((byte)5); t.Write(Collation); t.Write((byte)0); });
-            Token(0xE3, t => { t.Write((byte)4); t.BVarChar(PacketSizeText); t.BVarChar(PacketSizeText); });
+            Token(0xE3, t => { t.Write((byte)4); t.BVarChar(TdsSession.PacketSize.ToString()); t.BVarChar(TdsSession.PacketSize.ToString()); });
             Token(0xAD, t => { t.Write((byte)1); t.Write(new byte[] { 0x74, 0, 0, 4 }); t.BVarChar("Microsoft SQL Server"); t.Write(new byte[] { 15, 0, 0x07, 0xD0 }); });
             Done(0xFD, 0, 0, 0);
         }
-
-        private const string PacketSizeText = "4096";
 
         public void Done(byte token, ushort status, ushort command, long count)
         {

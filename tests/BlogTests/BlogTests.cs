@@ -191,13 +191,14 @@ namespace BlogTests
             AddArticle(ue, first, "Two");
             Assert.Equal(2, ArticleCount(first.CateID));
 
-            ArticleEntity moved = new ArticleEntity { CateID = second.CateID, Title = "One, moved", Content = "New content", Abstract = "Short" };
+            string longContent = new string('长', 5000);
+            ArticleEntity moved = new ArticleEntity { CateID = second.CateID, Title = "One, moved", Content = longContent, Abstract = "Short" };
             Assert.True(articles.ModifyArticle(ae, moved));
             Assert.Equal(1, ArticleCount(first.CateID));
             Assert.Equal(1, ArticleCount(second.CateID));
             ArticleEntity read = new ArticleEntity { ArticleID = ae.ArticleID };
             Assert.True(articles.GetArticleByArticleID(ref read));
-            Assert.Equal(new object[] { second.CateID, "One, moved", "New content", "Short" }, new object[] { read.CateID, read.Title, read.Content, read.Abstract });
+            Assert.Equal(new object[] { second.CateID, "One, moved", longContent, "Short" }, new object[] { read.CateID, read.Title, read.Content, read.Abstract });
 
             Assert.True(articles.DeleteArticle(read));
             Assert.Equal(0, ArticleCount(second.CateID));
