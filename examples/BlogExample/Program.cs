@@ -38,12 +38,13 @@ namespace BlogExample
             DataSet own = articles.GetArticleByUserID(login.UserID, 10, 1);
             ArticleEntity first = new ArticleEntity { ArticleID = Convert.ToInt32(own.Tables[0].Rows[1]["ArticleID"]) };
             articles.GetArticleByArticleID(ref first);
-            new CommentsBussiness().AddComment(new CommentsEntity { ArticleID = first.ArticleID, Commenter = "reader", Content = "Nice start!", Date = DateTime.Now, CommenterURL = "http://example.com" });
+            CommentsBussiness comments = new CommentsBussiness();
+            comments.AddComment(new CommentsEntity { ArticleID = first.ArticleID, Commenter = "reader", Content = "Nice start!", Date = DateTime.Now, CommenterURL = "http://example.com" });
 
             Print("Articles of demo (ArticleID | CateID | Title | Abstract | PubDate | Clicks | Comments):", articles.GetArticleByUserID(login.UserID, 10, 1));
             Print("Newest articles (ArticleID | UserID | UserName | Title | Abstract | PubDate):", articles.GetNewArticle(5));
             Print("Hottest articles (ArticleID | UserID | UserName | Title | Clicks):", articles.GetHotArticle(5));
-            Print("Comments on \"" + first.Title + "\" (CommentID | Commenter | Content | Date | CommenterURL):", new CommentsBussiness().GetCommentsByArticleID(first.ArticleID, 10, 1));
+            Print("Comments on \"" + first.Title + "\" (CommentID | Commenter | Content | Date | CommenterURL):", comments.GetCommentsByArticleID(first.ArticleID, 10, 1));
         }
     }
 }

@@ -207,10 +207,11 @@ namespace SqlServerStandIn
                 Procedure proc;
                 if (!procedures.TryGetValue(name.Trim('[', ']'), out proc))
                     throw new InvalidOperationException("Could not find stored procedure '" + name + "'.");
+                Func<Param, RpcParam> argOf = p => args.Find(a => string.Equals(a.Name, p.Name, StringComparison.OrdinalIgnoreCase));
                 Dictionary<string, object> vars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                 foreach (Param p in proc.Params)
                 {
-                    RpcParam arg = args.Find(a => string.Equals(a.Name, p.Name, StringComparison.OrdinalIgnoreCase));
+                    RpcParam arg = argOf(p);
                     if (arg != null && !arg.Default)
                         vars[p.Name] = arg.Value;
                     else if (p.Default != null)
@@ -250,7 +251,7 @@ namespace SqlServerStandIn
                 output.ReturnStatus(0);
                 foreach (Param p in proc.Params.Where(p => p.Output))
                 {
-                    RpcParam arg = args.Find(a => string.Equals(a.Name, p.Name, StringComparison.OrdinalIgnoreCase));
+                    RpcParam arg = argOf(p);
                     if (arg != null && arg.Output)
                         output.ReturnValue(arg.Ordinal, arg.Name, TdsWriter.SqlType(p.Type), vars[p.Name]);
                 }

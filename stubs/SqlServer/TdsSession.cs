@@ -315,29 +315,29 @@ namespace SqlServerStandIn
 
         private void Value(string type, object value)
         {
-            bool isNull = value == null || value is DBNull;
+            if (value == null || value is DBNull)
+            {
+                if (type == "nvarchar")
+                    Write((ushort)0xFFFF);
+                else
+                    Write((byte)0);
+                return;
+            }
             if (type == "nvarchar" || type == "ntext")
             {
-                byte[] text = isNull ? null : Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
-                if (type == "nvarchar")
+                byte[] text = Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
+                if (type == "ntext")
                 {
-                    Write((ushort)(isNull ? 0xFFFF : text.Length));
-                }
-                else
-                {
-                    Write((byte)(isNull ? 0 : 16));
-                    if (isNull)
-                        return;
+                    Write((byte)16);
                     Write(new byte[24]);
                     Write(text.Length);
                 }
-                if (!isNull)
-                    Write(text);
+                else
+                    Write((ushort)text.Length);
+                Write(text);
                 return;
             }
-            Write((byte)(isNull ? 0 : FixedTypes[type][1]));
-            if (isNull)
-                return;
+            Write(FixedTypes[type][1]);
             switch (type)
             {
                 case "datetime":
