@@ -632,7 +632,7 @@ public class StoredProcedures
     {
         string cmdText = @"DELETE FROM [RoleItemMap]
                  WHERE [RoleID]=@RoleID;";
-        string[] itemIDs = pItemID.Split(',');
+        string[] itemIDs = pItemID.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
         SqlParameter[] param = new SqlParameter[itemIDs.Length + 1];
         param[0] = new SqlParameter("@RoleID", SqlDbType.Int);
         for (int i = 0; i < itemIDs.GetLength(0); i++)
