@@ -146,10 +146,10 @@ namespace BBSTests
 
             Call("AddRoleItem", "@pRoleID", role, "@pItemID", "1,2,");
             Assert.Equal(new object[] { 1, 2 }, Column(Call("GetItemsByRoleID", "@pRoleID", role), "ItemID"));
-            Call("ChangeRoleByID", "@pRoleID", role, "@pItemID", "3,");
-            Assert.Equal(new object[] { 3 }, Column(Call("GetItemsByRoleID", "@pRoleID", role), "ItemID"));
             Call("ChangeRoleByID", "@pRoleID", role, "@pItemID", "");
             Assert.Empty(Call("GetItemsByRoleID", "@pRoleID", role).Rows);
+            Call("ChangeRoleByID", "@pRoleID", role, "@pItemID", "3,");
+            Assert.Equal(new object[] { 3 }, Column(Call("GetItemsByRoleID", "@pRoleID", role), "ItemID"));
 
             Call("ChangeRoleNameByID", "@pRoleID", role, "@pRoleName", "Moderators");
             Assert.Equal("Moderators", Call("GetRoleNameByRoleID", "@pRoleID", role).Rows[0][0]);
